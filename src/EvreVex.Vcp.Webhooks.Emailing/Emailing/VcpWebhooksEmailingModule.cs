@@ -2,6 +2,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Verto.Vcp.Emailing;
 using Verto.Vcp.Localization;
 using Verto.Vcp.Modularity;
+using Verto.Vcp.TextTemplating;
 using Verto.Vcp.Users;
 using Verto.Vcp.VirtualFileSystem;
 using EvreVex.Vcp.Webhooks.Emailing.Localization;
@@ -17,6 +18,9 @@ public class VcpWebhooksEmailingModule : VcpModule
 {
     public override void ConfigureServices(ServiceConfigurationContext context)
     {
+        context.Services.AddTransient<FailedWebhookSubscriber, FailedWebhookEmailer>();
+        context.Services.AddSingleton<TemplateDefinitionProvider, Templates.VcpWebhooksEmailingTemplateDefinitionProvider>();
+
         var configuration = context.Services.GetConfiguration();
 
         Configure<FailedWebhookEmailerOptions>(configuration.GetSection("Webhooks:Emailing"));

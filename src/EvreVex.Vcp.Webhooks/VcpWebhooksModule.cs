@@ -1,0 +1,7 @@
+using Verto.Vcp.Modularity;
+
+namespace EvreVex.Vcp.Webhooks;
+
+public class VcpWebhooksModule : VcpModule
+{
+}

@@ -85,7 +85,7 @@ public class FailedWebhookEmailer : FailedWebhookSubscriber
         {
             var emailTitle = EmailOptions.DefaultTitle ?? L("FailedWebhooksEmailTitle");
             var renderAsync = await TemplateRenderer.RenderAsync(
-                "Vcp.ExceptionHandling.SendEmail",
+                Templates.VcpWebhooksEmailingTemplates.SendEmail,
                 new Dictionary<string, object>
                 {
                     {"title", emailTitle},

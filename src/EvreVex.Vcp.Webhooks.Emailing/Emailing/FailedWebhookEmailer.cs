@@ -80,11 +80,11 @@ public class FailedWebhookEmailer : FailedWebhookSubscriber
 
     protected virtual async Task SendErrorNotifierAsync(FailedWebhookNotificationContext context)
     {
-        var receivedUsers = await GetReceivedEmailOrDefaultAsync(context);
-        if (!receivedUsers.IsNullOrWhiteSpace())
+        var receiverEmail = await GetReceiverEmailOrDefaultAsync(context);
+        if (!receiverEmail.IsNullOrWhiteSpace())
         {
             var emailTitle = EmailOptions.DefaultTitle ?? L("FailedWebhooksEmailTitle");
-            var renderAsync = await TemplateRenderer.RenderAsync(
+            var body = await TemplateRenderer.RenderAsync(
                 Templates.VcpWebhooksEmailingTemplates.SendEmail,
                 new Dictionary<string, object>
                 {
@@ -110,7 +110,7 @@ public class FailedWebhookEmailer : FailedWebhookSubscriber
                     {"footer", EmailOptions.DefaultContentFooter ?? $"Copyright to EvreVex Ltd. © {DateTime.Now.Year}"}
                 });
 
-            await EmailSender.QueueAsync(receivedUsers, emailTitle, renderAsync);
+            await EmailSender.QueueAsync(receiverEmail, emailTitle, body);
 
             Logger.LogDebug(
                 "Failed webhook notification email queued successfully. Webhook: {WebhookName}, Send Attempt ID: {WebhookSendAttemptId}, Event ID: {WebhookEventId}, URI: {WebhookUri}, Received Users: {ReceivedUsers}",
@@ -118,7 +118,7 @@ public class FailedWebhookEmailer : FailedWebhookSubscriber
                 context.WebhookSendAttemptId,
                 context.WebhookEventId,
                 context.WebhookUri,
-                receivedUsers
+                receiverEmail
             );
         }
     }
@@ -129,7 +129,7 @@ public class FailedWebhookEmailer : FailedWebhookSubscriber
         return string.Join(Environment.NewLine, headers.OrderBy(kv => kv.Key, StringComparer.OrdinalIgnoreCase).Select(kv => kv.Key + ": " + kv.Value));
     }
 
-    private async Task<string> GetReceivedEmailOrDefaultAsync(FailedWebhookNotificationContext context)
+    private async Task<string> GetReceiverEmailOrDefaultAsync(FailedWebhookNotificationContext context)
     {
         if (!context.AlertEmail.IsNullOrWhiteSpace())
         {
